@@ -610,6 +610,7 @@ namespace ASCOM.VELBELOR
                 else
                 {
                     Dll.closeCamera("");
+                    C_Connected = false;
                     FS.Visible = false;
                 }
             }
@@ -704,7 +705,8 @@ namespace ASCOM.VELBELOR
                 int linesize = 0;
                 int startX=C_StandardStartX;
                 // The buffer row length in pixels depends on binning. 4x4 is read as 2x2 by the
-                // camera and then merged by ConvertQHY8DataBIN22 into rows of 359 pixels.
+                // camera and then merged by ConvertQHY8DataBIN22 (in Exposure) into rows of 359
+                // pixels.
                 if (C_BinY == 1)
                 {
                     linesize = 1436;
@@ -715,9 +717,6 @@ namespace ASCOM.VELBELOR
                 }
                 else if (C_BinY == 4)
                 {
-                    // In-place conversion for 4x4. It is done here rather than after download, so
-                    // reading ImageArray twice for one 4x4 exposure converts the buffer twice.
-                    Dll.C_ConvertQHY8DataBIN22(ImgData, 359, reg.VerticalSize, 0);
                     linesize = 359;
                    
                 }
@@ -798,8 +797,7 @@ namespace ASCOM.VELBELOR
         }
 
         /// <summary>
-        /// Flat row-major variant. It reads pixels little-endian with no TopSkipPix offset and no
-        /// 4x4 conversion, so its layout differs from ImageArray.
+        /// Flat row-major variant of ImageArray: the same pixels, row after row.
         /// </summary>
         public object ImageArrayVariant
         {
@@ -829,15 +827,15 @@ namespace ASCOM.VELBELOR
                 {
                     linesize = 359;
                 }
-                int index;
-                if (isSubFrame) index = C_StandardStartX * 2; else index = C_StandardStartX * 2 + C_StandardStartY * linesize * 2;
-                int temp = startX + C_NumX;
+                int index = reg.TopSkipPix * 2;
+                if (isSubFrame) index += C_StandardStartX * 2; else index += C_StandardStartX * 2 + C_StandardStartY * linesize * 2;
                 for (int i = 0;i<data.Length;i++)
                 {
-                    data[i] = ImgData[index] + ImgData[index + 1] * 256;
-                    // At the end of each copied row the index jumps over the rest of the line to
-                    // the next row's start column.
-                    if ((index >= temp*2) && (((index+ (linesize-temp)*2)) % (linesize * 2) == 0))
+                    if (C_BinY == 4) data[i] = ImgData[index] + ImgData[index + 1] * 256;
+                    else data[i] = ImgData[index] * 256 + ImgData[index + 1];
+                    // After NumX pixels of a row the index jumps over the rest of the line to the
+                    // next row's start column.
+                    if ((i + 1) % C_NumX == 0)
                         index += (linesize - C_NumX) * 2 + 2;
                     else
                         index += 2;
@@ -856,6 +854,15 @@ namespace ASCOM.VELBELOR
                     for (int i = C_NumX-1; i < C_NumX * C_NumY; i+=C_NumX)
                         data[i] = 0;
 
+                }
+
+                // Full 4x4 frames get their first and last two rows zeroed, as in ImageArray.
+                if (!isSubFrame && C_BinY == 4)
+                {
+                    for (int i = 0; i < C_NumX * 2; i++)
+                        data[i] = 0;
+                    for (int i = C_NumX * C_NumY - C_NumX * 2; i < C_NumX * C_NumY; i++)
+                        data[i] = 0;
                 }
 
                     C_ImageReady = true;
@@ -1194,6 +1201,7 @@ namespace ASCOM.VELBELOR
                     C_ImageReady = false;
                     C_CameraState = CameraStates.cameraExposing;
                     thread = new Thread(() => Exposure(exptime));
+                    C_LastExposureStartTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss");
                     thread.Start();
                     C_LastExposureDuration = Duration;
                 }
@@ -1483,6 +1491,8 @@ namespace ASCOM.VELBELOR
                 }
                 FS.progressBarDownload.Value = FS.progressBarDownload.Maximum;
             }
+            // 4x4 is read as 2x2; the horizontal pairs are merged in place once the download is done.
+            if (C_BinY == 4) Dll.C_ConvertQHY8DataBIN22(ImgData, 359, reg.VerticalSize, 0);
             // Idle is set before ImageReady, so StartExposure can begin again while clients still
             // see the old image as ready.
             C_CameraState = CameraStates.cameraIdle;
