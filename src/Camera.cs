@@ -814,7 +814,6 @@ namespace ASCOM.VELBELOR
                 }
                 int[] data = new int[C_NumX * C_NumY];
                 int linesize = 0;
-                int startX=C_StandardStartX;
                 if (C_BinY == 1)
                 {
                     linesize = 1436;
