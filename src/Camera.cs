@@ -397,14 +397,15 @@ namespace ASCOM.VELBELOR
                     // previous temperature is returned unchanged.
                     if (C_CameraState != CameraStates.cameraWaiting && C_CameraState != CameraStates.cameraDownload && C_CameraState != CameraStates.cameraReading)
                     {
-                        Dll.C_TempControl_DC102(DevName, C_TargetTemp, currentTemp, currentPWM);
+                        // The PWM is capped at C_MaxPWM, and at 0 while the cooler is off.
+                        Dll.C_TempControl(DevName, C_TargetTemp, C_CoolerOn ? C_MaxPWM : (byte)0, currentTemp, currentPWM);
                         // Readings outside -50..50 °C are discarded as implausible, and the last
                         // good values are kept.
                         if (currentTemp[0] > -50 && currentTemp[0] < 50)
                         {
-                            // PWM 0..255 is mapped to percent, and the +0.5 offset is added.
-                            // Example: PWM 128 gives 128/255*100+0.5 ≈ 50.7.
-                            C_CoolerPower = (double)currentPWM[0] / 255 * 100 + 0.5;
+                            // PWM 0..255 is mapped to percent.
+                            // Example: PWM 128 gives 128/255*100 ≈ 50.2.
+                            C_CoolerPower = (double)currentPWM[0] / 255 * 100;
                             C_CCDTEMP = currentTemp[0];
                         }
 

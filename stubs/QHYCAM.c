@@ -105,17 +105,21 @@ unsigned char readUSB2B(const char *devname, uint32_t P_size, uint32_t Total_P, 
     return 1;
 }
 
-/* Moves the sensor at most 1 C toward the target, never below MAX_COOLING under ambient, and
-   reports the PWM that holds it there: 0 at ambient, 255 at MAX_COOLING under it. */
-void TempControl_DC102(const char *devname, double targetTEMP, double *CurrentTemp, unsigned char *PWM)
+/* Moves the sensor at most 1 C toward the target, never below what maxPWM can hold (MAX_COOLING
+   under ambient at 255), and reports the PWM that holds it there, at most maxPWM. */
+void TempControl(const char *devname, double targetTemp, unsigned char maxPWM, double *currentTemp,
+                 unsigned char *currentPWM)
 {
-    double goal = targetTEMP < AMBIENT - MAX_COOLING ? AMBIENT - MAX_COOLING : targetTEMP;
+    double coldest = AMBIENT - MAX_COOLING * maxPWM / 255;
+    double goal = targetTemp < coldest ? coldest : targetTemp;
     if (goal < sensorTemp - 1)
         sensorTemp -= 1;
     else if (goal > sensorTemp + 1)
         sensorTemp += 1;
     else
         sensorTemp = goal;
-    *CurrentTemp = sensorTemp;
-    *PWM = sensorTemp >= AMBIENT ? 0 : (unsigned char)((AMBIENT - sensorTemp) / MAX_COOLING * 255 + 0.5);
+    *currentTemp = sensorTemp;
+    *currentPWM = sensorTemp >= AMBIENT ? 0 : (unsigned char)((AMBIENT - sensorTemp) / MAX_COOLING * 255 + 0.5);
+    if (*currentPWM > maxPWM)
+        *currentPWM = maxPWM;
 }

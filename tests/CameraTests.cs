@@ -251,9 +251,10 @@ namespace ASCOM.VELBELOR.Tests
         public void CoolerIsDrivenOnEverySecondPollButNotDuringReadout()
         {
             ICamera camera = Connect();
+            camera.CoolerOn = true;
             camera.SetCCDTemperature = 23;
             Assert.Equal(new double[] { 25, 24, 24, 23, 23, 23 }, Enumerable.Range(0, 6).Select(i => camera.CCDTemperature).ToArray());
-            Assert.Equal(13.0 / 255 * 100 + 0.5, camera.CoolerPower, 6);
+            Assert.Equal(13.0 / 255 * 100, camera.CoolerPower, 6);
 
             camera.SetCCDTemperature = 20;
             camera.StartExposure(1, true);
@@ -262,6 +263,17 @@ namespace ASCOM.VELBELOR.Tests
             Assert.Equal(new double[] { 23, 23, 23, 23 }, Enumerable.Range(0, 4).Select(i => camera.CCDTemperature).ToArray());
             WaitForImage(camera);
             Assert.Equal(new double[] { 23, 22 }, Enumerable.Range(0, 2).Select(i => camera.CCDTemperature).ToArray());
+
+            // With the cooler off it warms up; with TECProtect the PWM stays at 200.
+            camera.CoolerOn = false;
+            Assert.Equal(new double[] { 22, 23 }, Enumerable.Range(0, 2).Select(i => camera.CCDTemperature).ToArray());
+            Assert.Equal(0, camera.CoolerPower);
+            camera.Connected = false;
+            camera = Connect("TECProtect", "true");
+            camera.CoolerOn = true;
+            camera.SetCCDTemperature = -20;
+            Assert.Equal(25 - 40 * 200 / 255.0, Enumerable.Range(0, 200).Min(i => camera.CCDTemperature), 6);
+            Assert.Equal(200 / 255.0 * 100, camera.CoolerPower, 6);
             camera.Connected = false;
         }
 
