@@ -683,8 +683,8 @@ namespace ASCOM.VELBELOR
 
 
         /// <summary>
-        /// Returns the image as [x, y] by blocking until Exposure sets C_ImageReady, so a call
-        /// before any exposure waits indefinitely. Pixels are taken from the raw buffer and cropped
+        /// Returns the image as [x, y], blocking while an exposure runs until Exposure sets
+        /// C_ImageReady; with no image it throws. Pixels are taken from the raw buffer and cropped
         /// to NumX x NumY at the start offsets.
         /// </summary>
         public object ImageArray
@@ -697,10 +697,12 @@ namespace ASCOM.VELBELOR
                     throw new Exception("The method or operation is not implemented.");
                 }
 
-                while (!C_ImageReady)
+                // Waits only while an exposure is running; with none, there is no image to read.
+                while (!C_ImageReady && C_CameraState != CameraStates.cameraIdle)
                 {
                     Thread.Sleep(20);
                 }
+                if (!C_ImageReady) throw new Exception("No image is ready.");
 
                 int[,] data = new int[C_NumX, C_NumY];
                 int linesize = 0;
@@ -809,10 +811,12 @@ namespace ASCOM.VELBELOR
                     throw new Exception("The method or operation is not implemented.");
                 }
 
-                while (!C_ImageReady)
+                // Waits only while an exposure is running; with none, there is no image to read.
+                while (!C_ImageReady && C_CameraState != CameraStates.cameraIdle)
                 {
                     Thread.Sleep(20);
                 }
+                if (!C_ImageReady) throw new Exception("No image is ready.");
                 int[] data = new int[C_NumX * C_NumY];
                 int linesize = 0;
                 if (C_BinY == 1)
@@ -1441,9 +1445,8 @@ namespace ASCOM.VELBELOR
                 // progress write.
                 Posi[0] = 0;
                 
-                // Waits for the download thread to finish. A thread that has not reached Running
-                // yet ends the loop at once.
-                while(threadDownload.ThreadState==ThreadState.Running)
+                // Waits for the download thread to finish.
+                while(threadDownload.IsAlive)
                 {
                     int temp = (int)Posi[0];
                     Thread.Sleep(20);
@@ -1480,7 +1483,7 @@ namespace ASCOM.VELBELOR
                 FS.progressBarDownload.Value = 0;
                 if (Total_P[0] != 0) FS.progressBarDownload.Maximum = (int)Total_P[0];
                 Posi[0] = 0;
-                while(threadDownload.ThreadState==ThreadState.Running)
+                while(threadDownload.IsAlive)
                 {
                     int temp=(int)Posi[0];
                     // Only in-range positions are shown, because the bar throws when Value exceeds
@@ -1493,10 +1496,9 @@ namespace ASCOM.VELBELOR
             }
             // 4x4 is read as 2x2; the horizontal pairs are merged in place once the download is done.
             if (C_BinY == 4) Dll.C_ConvertQHY8DataBIN22(ImgData, 359, reg.VerticalSize, 0);
-            // Idle is set before ImageReady, so StartExposure can begin again while clients still
-            // see the old image as ready.
-            C_CameraState = CameraStates.cameraIdle;
+            // ImageReady is set before Idle, so a new StartExposure cannot clear it first.
             C_ImageReady = true;
+            C_CameraState = CameraStates.cameraIdle;
 
         }
 
