@@ -706,7 +706,6 @@ namespace ASCOM.VELBELOR
 
                 int[,] data = new int[C_NumX, C_NumY];
                 int linesize = 0;
-                int startX=C_StandardStartX;
                 // The buffer row length in pixels depends on binning. 4x4 is read as 2x2 by the
                 // camera and then merged by ConvertQHY8DataBIN22 (in Exposure) into rows of 359
                 // pixels.
@@ -725,12 +724,6 @@ namespace ASCOM.VELBELOR
                 }
 
                 int i = 0;
-                int j = 0;
-                int lineSize_ = linesize;
-                int numY = C_NumY;
-                int numX = C_NumX;
-                int numY_ = C_NumY;
-                int startX_ = startX;
                 int startY;
                 // For a subframe the camera already skipped the top rows (SKIP_TOP), so no rows
                 // are skipped in the buffer.
@@ -739,24 +732,23 @@ namespace ASCOM.VELBELOR
                 // pixel. Example: 1x1 has 1500 pixels, which is 3000 bytes.
                 i = reg.TopSkipPix*2;
                 for (int k=0;k< startY;k++)
-                        i+= lineSize_*2;
+                        i+= linesize*2;
 
-                for (int k=0;k<numY_;k++)
+                for (int k=0;k<C_NumY;k++)
                 {
                    // Per row: skip StartX pixels, copy NumX pixels, then skip the rest of the row.
                    // Example: 1x1 with StartX 30 and NumX 1392 skips 60 bytes before and 28 bytes
                    // after each row.
-                   i+= startX_*2;
-                    for (int l=0;l< numX;l++)
+                   i+= C_StandardStartX*2;
+                    for (int l=0;l< C_NumX;l++)
                     {
                         // Byte order differs: converted 4x4 data is little-endian, while raw
                         // 1x1/2x2 data is high byte first.
-                        if(C_BinY==4) data[l, k] = (int)(ImgData[i + 1] * 256 + ImgData[i]);
-                        else data[l, k] = (int)(ImgData[i] * 256 + ImgData[i + 1]);
+                        if(C_BinY==4) data[l, k] = ImgData[i + 1] * 256 + ImgData[i];
+                        else data[l, k] = ImgData[i] * 256 + ImgData[i + 1];
                         i+=2;
-                        j++;
                     }
-                    i +=(lineSize_ - startX_ - numX)*2;
+                    i +=(linesize - C_StandardStartX - C_NumX)*2;
                 }
 
                 // Subframes have their outer border zeroed: the first and last two rows and the
