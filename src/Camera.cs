@@ -523,8 +523,8 @@ namespace ASCOM.VELBELOR
                         Dll.C_getCameraCode(DevName, version);
                         // Firmware string from the camera code: the high nibble of byte 0, then
                         // the low nibble, then byte 1. Example: bytes 0x23, 0x05 give "2-3-5".
-                        FirmwareVersion = ((((int)version[0]) / 16)).ToString() + "-" +
-                                          (((int)version[0]) % 16).ToString() + "-" + ((int)version[1]).ToString();
+                        FirmwareVersion = (version[0] / 16).ToString() + "-" +
+                                          (version[0] % 16).ToString() + "-" + version[1].ToString();
 
                         //读取DRIVER SETTINGS
                         if (P.GetValue(s_csDriverID, "Gain") == "") P.WriteValue(s_csDriverID, "Gain", "20");
@@ -1191,7 +1191,7 @@ namespace ASCOM.VELBELOR
                         Thread.Sleep(10);
                     }
 
-                    int exptime = (int)(Duration * (double)1000);
+                    int exptime = (int)(Duration * 1000);
                     // The ready flag is cleared before the state changes, so ImageArray blocks
                     // until this exposure finishes.
                     C_ImageReady = false;
@@ -1440,7 +1440,6 @@ namespace ASCOM.VELBELOR
                 // Waits for the download thread to finish.
                 while(threadDownload.IsAlive)
                 {
-                    int temp = (int)Posi[0];
                     Thread.Sleep(20);
                 }
 
