@@ -271,7 +271,7 @@ namespace ASCOM.VELBELOR
         /// <summary>
         /// Call counter for CCDTemperature. The cooler is driven only on even calls.
         /// </summary>
-        int seconds = 0;
+        int temperaturePolls = 0;
         /// <summary>
         /// Set by Exposure and read by ImageArray/ImageArrayVariant. A subframe is cut by the
         /// camera vertically via SKIP_TOP, so the buffer then starts at the first wanted row.
@@ -389,8 +389,8 @@ namespace ASCOM.VELBELOR
 
                 // Only every second poll talks to the cooler, which halves the USB traffic from
                 // temperature requests.
-                seconds++;
-                if (seconds % 2 == 0)
+                temperaturePolls++;
+                if (temperaturePolls % 2 == 0)
                 {
                     // The TEC call is skipped while an exposure is waiting or downloading. This
                     // keeps it off the device while the image transfer is in progress, and the
