@@ -110,9 +110,6 @@ namespace ASCOM.VELBELOR
             [DllImport("QHYCAM.dll", CharSet = CharSet.Ansi)]
             public static extern unsafe void TempControl(string devname, double targetTemp, byte maxPWM, double* currentTemp, byte* currentPWM);
 
-            [DllImport("QHYCAM.dll", CharSet = CharSet.Ansi)]
-            public static unsafe extern void TempControl_DC102(string devname, double targetTEMP, double* CurrentTemp, byte* PWM);
-
             /// <summary>
             /// Each wrapper pins the managed arrays with fixed so the native call can write through
             /// the pointers. The arrays must hold at least the elements the native side writes,
@@ -126,18 +123,6 @@ namespace ASCOM.VELBELOR
                     fixed (byte* currentPWM_ = currentPWM)
                     {
                         TempControl(devname, targetTemp, maxPWM, currentTemp_, currentPWM_);
-                    }
-                }
-            }
-
-            public static unsafe void C_TempControl_DC102(string devname, double targetTEMP, double[] CurrentTemp, byte[] PWM)
-            {
-
-                fixed (double* CurrentTemp_ = CurrentTemp)
-                {
-                    fixed (byte* PWM_ = PWM)
-                    {
-                        TempControl_DC102(devname, targetTEMP, CurrentTemp_, PWM_);
                     }
                 }
             }
